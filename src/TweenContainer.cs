@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds values for a tween: an object, a card, a position and a flag.
+/// </summary>
+public class TweenContainer : MonoBehaviour {
+	
+	public UnityEngine.GameObject needed_go;
+	
+	public Card needed_card;
+	
+	public Vector3 needed_position;
+	
+	public bool needed_bool;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
