@@ -269,6 +269,12 @@ public class Intro : MonoBehaviour
 		mapInited = true;
 	}
 	
+	void Update() {
+		if(mapInited) {
+			UpdateSlices();
+		}
+	}
+	
 	public void UpdateSlices() {
 		// Throttled: slices are recomputed at most once every mapTestDelta seconds of real time,
 		// and only when the map has moved.
@@ -284,7 +290,7 @@ public class Intro : MonoBehaviour
 					// further away are destroyed to save memory.
 					if(Mathf.Abs(slice_from_zero - i) > 2) {
 						if(_map_backgrounds.ContainsKey(i)) {
-							Destroy(_map_backgrounds[i].gameObject);
+							if(_map_backgrounds[i] != null) Destroy(_map_backgrounds[i].gameObject);
 							_map_backgrounds.Remove(i);
 						}
 					} else {
@@ -673,7 +679,7 @@ public class Intro : MonoBehaviour
 		
 		// Friends shown beyond the player's progress get disabled placeholders that only display
 		// their photos. The JSON list is zero-based, so level i is at index i-1.
-		for(int i=PlayerModel.Instance.player.max_level+1; i<levelsJSON["levels"].list.Count; i++) {
+		for(int i=PlayerModel.Instance.player.max_level+1; i<=levelsJSON["levels"].list.Count; i++) {
 			if(PlayerModel.Instance.friendsToLevels.ContainsKey(i)) {
 				string imageURL = PlayerModel.Instance.friendsToLevels[i].photo_Path;
 				GameObject levelAvatar = NGUITools.AddChild(levelsContainer.gameObject, levelPlaceHolder_pf);
@@ -949,6 +955,7 @@ public class Intro : MonoBehaviour
 		GameObject coin = null;
 		if(cse != null) {
 			coin = cse.clicked_game_object;
+			_coins_award.Remove(coin);
 		} else if(_coins_award.Count > 0){
 			coin = _coins_award[0];
 			_coins_award.RemoveAt(0);
@@ -1056,6 +1063,7 @@ public class Intro : MonoBehaviour
 		GameObject cash = null;
 		if(cse != null) {
 			cash = cse.clicked_game_object;
+			_cash_award.Remove(cash);
 		} else if(_cash_award.Count > 0) {
 			cash = _cash_award[0];
 			_cash_award.RemoveAt(0);

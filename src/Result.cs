@@ -250,7 +250,7 @@ public class Result : MonoBehaviour {
                     {
                         failTaskSent = true;
                         //if task failed and it has not been sent before
-                        AppModel.Instance.SendStats_post_level_fail(lost_reasons[i], LevelModel.Instance.current_level);
+                        AppModel.Instance.SendStats_post_level_fail(lost_reasons[LevelModel.Instance.level.tasks[i]], LevelModel.Instance.current_level);
                     }
                 }
 

@@ -210,7 +210,7 @@ public class TutorialView : MonoBehaviour {
 					arrow_go.transform.localPosition = new Vector3(0,-90 - arrow_move_from_border, 0) * AppConfig.Instance.dialogsMulty;
 					
 					Vector3 new_pos = new Vector3(0,0,0);
-					new_pos.y = _main_target_go.transform.localPosition.y + 190 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
+					new_pos.y = _main_target_go.transform.localPosition.y + 190 * AppConfig.Instance.dialogsMulty + arrow_move_from_border * AppConfig.Instance.dialogsMulty;
 					new_pos.x = _main_target_go.transform.localPosition.x + _target_go.transform.localPosition.x;
 					new_pos.z = -5;
 					

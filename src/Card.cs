@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A card of the level.
+/// </summary>
+public class Card : MonoBehaviour {
+}

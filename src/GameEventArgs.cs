@@ -1,0 +1,5 @@
+/// <summary>
+/// Passed to the models' update handlers.
+/// </summary>
+public class GameEventArgs : System.EventArgs {
+}

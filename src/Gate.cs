@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The gate between two areas on the map.
+/// </summary>
+public class Gate : MonoBehaviour {
+}
