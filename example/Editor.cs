@@ -53,6 +53,19 @@ public static class Editor {
 		if(sprite != null && sprite.spriteName != null) {
 			sb.Append(" sprite=").Append(sprite.spriteName);
 		}
+		if(widget != null) {
+			sb.Append(" scale=").Append(go.transform.localScale);
+			if(!widget.enabled) {
+				sb.Append(" disabled");
+			}
+			if(widget.color.r < 1) {
+				sb.Append(" grey");
+			}
+		}
+		UITexture texture = go.GetComponent<UITexture>();
+		if(texture != null && texture.material != null && texture.material.mainTexture != null) {
+			sb.Append(" texture=").Append(texture.material.mainTexture.width).Append('x').Append(texture.material.mainTexture.height);
+		}
 		float alpha = panel != null ? panel.alpha : (widget != null ? widget.alpha : 1);
 		if(alpha < 1) {
 			sb.Append(" alpha=").Append(alpha.ToString("F2", CultureInfo.InvariantCulture));

@@ -9,7 +9,7 @@ public class LevelScene {
 	public PopUpsControllerGame pop_ups;
 	public Result result;
 	public FairyManager fairy;
-	public TutorialView tutorial;
+	public GameObject tutorial_pf;
 	public GameObject tutorial_main_target;
 	public GameObject tutorial_target;
 	public FerryFriendHelper helper;
@@ -49,11 +49,12 @@ public class LevelScene {
 		s.fairy.gameOverManager = Editor.Add<GameOver>(s.root, "GameOver");
 		s.fairy.gameOverManager.pop_ups_controller = s.pop_ups;
 
-		s.tutorial = Editor.Add<TutorialView>(s.root, "Tutorial");
-		s.tutorial.bg_go = Editor.Widget<UISprite>(s.tutorial.gameObject, "Bg", 300, 120).gameObject;
-		s.tutorial.arrow_go = Editor.Widget<UISprite>(s.tutorial.gameObject, "Arrow", 40, 60).gameObject;
-		s.tutorial.arrow_2_go = Editor.Widget<UISprite>(s.tutorial.gameObject, "Arrow2", 40, 60, false).gameObject;
-		s.tutorial.label_go = Editor.Add<UILabel>(s.tutorial.gameObject, "Label").gameObject;
+		s.tutorial_pf = Engine.Prefab("Tutorial");
+		TutorialView tutorial = s.tutorial_pf.AddComponent<TutorialView>();
+		tutorial.bg_go = Editor.Widget<UISprite>(s.tutorial_pf, "Bg", 300, 120).gameObject;
+		tutorial.arrow_go = Editor.Widget<UISprite>(s.tutorial_pf, "Arrow", 40, 60).gameObject;
+		tutorial.arrow_2_go = Editor.Widget<UISprite>(s.tutorial_pf, "Arrow2", 40, 60, false).gameObject;
+		tutorial.label_go = Editor.Add<UILabel>(s.tutorial_pf, "Label").gameObject;
 		s.tutorial_main_target = Editor.Child(s.root, "Table");
 		s.tutorial_main_target.transform.localPosition = new Vector3(0, -100, 0);
 		s.tutorial_target = Editor.Child(s.root, "Card");
@@ -136,6 +137,13 @@ public class LevelScene {
 			r.tasks[i].mark = Editor.Widget<UISprite>(r.tasks[i].gameObject, "Mark", 20, 20);
 		}
 		return r;
+	}
+
+	// A tutorial bubble as the level makes it: dressed before its Start.
+	public TutorialView Tutorial(string info, int tut_id) {
+		TutorialView tutorial = NGUITools.AddChild(root, tutorial_pf).GetComponent<TutorialView>();
+		tutorial.DressMe(info, tut_id, tutorial_main_target, tutorial_target);
+		return tutorial;
 	}
 
 	// A streak text as the level makes it.

@@ -186,7 +186,7 @@ public static class Program {
 			Engine.Run(0.5f);
 		}
 		if(Has("tutorial")) {
-			scene.tutorial.DressMe(Get("tutorial-text", "Tap the card"), Int("tutorial", 1), scene.tutorial_main_target, scene.tutorial_target);
+			scene.Tutorial(Get("tutorial-text", "Tap the card"), Int("tutorial", 1));
 			Engine.Run(1);
 		}
 		for(int i = 0; i < Int("tap-helper", 0); i++) {

@@ -102,6 +102,7 @@ public class AppModel {
 			}
 			Directory.CreateDirectory(dir);
 			File.WriteAllBytes(Path.Combine(dir, file), www.bytes);
+			Debug.Log("[AppModel] downloaded background " + file);
 		}
 	}
 }

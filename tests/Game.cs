@@ -45,7 +45,7 @@ public abstract class Game : IDisposable {
 
 	public void Dispose() {
 		server.Stop();
-		Assert.Equal(0, Debug.errorCount);
+		Assert.True(Debug.errorCount == 0, string.Join("\n", Debug.lines));
 	}
 }
 
