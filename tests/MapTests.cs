@@ -45,6 +45,8 @@ public class MapTests : Game {
 		// Friends ahead of the player, up to the last level of the data, get disabled placeholders.
 		Assert.Equal("level_disabled", scene.Level(104).bg.spriteName);
 		Assert.True(scene.Level(104).photo.gameObject.activeSelf);
+		Editor.Tap(scene.Level(104));
+		Assert.False(scene.Shown("pre_level_puzzle_tablet"));
 
 		Vector3 centre = scene.intro.transform.localPosition;
 		Assert.Equal(-scene.Level(5).transform.localPosition.x, centre.x, 2);
@@ -65,6 +67,7 @@ public class MapTests : Game {
 		Engine.Run(3);
 		Assert.Null(scene.Level(30));
 		Assert.NotNull(scene.Level(40));
+		Assert.Equal("chest_closed", scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>()[0].chest_sprite.spriteName);
 
 		scene.ScrollTo(1);
 		Engine.Run(2);
