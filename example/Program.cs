@@ -167,7 +167,6 @@ public static class Program {
 		if(Has("tries")) {
 			PlayerPrefs.SetInt("levels_tries", Int("tries", 0));
 		}
-		Application.persistentDataPath = Get("data", Application.persistentDataPath);
 		GameServer server = MapScene.StartServer(Int("port", 8090));
 
 		LevelScene scene = LevelScene.Build();

@@ -61,6 +61,7 @@ public class ResultTests : Game {
 		Engine.Run(1);
 		Assert.Equal("0", scene.result.coins_value.text);
 		Assert.Equal("task_failed", scene.result.tasks[0].mark.spriteName);
+		Assert.Contains("[stats] post_cages_fail 0 3", Debug.lines);
 		Assert.Contains("[stats] post_level_fail no_time 3", Debug.lines);
 		Editor.Tap(scene.result.play_btn.transform);
 		Assert.True(AppModel.Instance.try_again);

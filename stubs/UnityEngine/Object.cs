@@ -44,8 +44,8 @@ namespace UnityEngine {
 			go.transform.localRotation = source.transform.localRotation;
 			go.transform.localScale = source.transform.localScale;
 			if(parent != null) {
-				go.isPrefab = false;
 				go.transform.parent = parent;
+				go.isPrefab = false;
 			}
 			foreach(Component c in source.components) {
 				Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
@@ -227,10 +227,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() where T : class {
 			return _gameObject.GetComponent<T>();
-		}
-
-		public void SendMessage(string methodName) {
-			_gameObject.SendMessage(methodName);
 		}
 
 		internal bool isEnabled { get { return !(this is Behaviour) || ((Behaviour)this).enabled; } }
