@@ -34,7 +34,8 @@ public class MapTests : Game {
 		Engine.Run(3);
 
 		Assert.False(scene.pop_ups.waiting.gameObject.activeSelf);
-		Assert.Equal("2", scene.Level(2).stars[1].activeSelf && !scene.Level(2).stars[2].activeSelf ? "2" : "?");
+		Assert.True(scene.Level(2).stars[1].activeSelf);
+		Assert.False(scene.Level(2).stars[2].activeSelf);
 		Assert.Equal("level_normal", scene.Level(4).bg.spriteName);
 		Assert.Equal("level_new", scene.Level(5).bg.spriteName);
 		Assert.Equal("5", scene.Level(5).ui_label.text);
@@ -50,7 +51,7 @@ public class MapTests : Game {
 
 		Vector3 centre = scene.intro.transform.localPosition;
 		Assert.Equal(-scene.Level(5).transform.localPosition.x, centre.x, 2);
-		Assert.Equal(1, scene.intro.texture_container.transform.childCount > 0 ? 1 : 0);
+		Assert.Equal(1, scene.intro.texture_container.transform.GetChild(0).localPosition.z);
 		Assert.DoesNotContain(Debug.lines, l => l.Contains("Cannot find background"));
 
 		Chest chest = scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>()[0];

@@ -114,7 +114,7 @@ public class ResultTests : Game {
 		PlayerModel.Instance.player.max_level = 27;
 		MapScene map = MapScene.Build();
 		Engine.Run(3);
-		Assert.Equal(3, map.intro.texture_container.GetComponent<Transform>().GetChild(0).localPosition.z);
+		Assert.Equal(3, map.intro.texture_container.transform.GetChild(0).localPosition.z);
 		Assert.DoesNotContain(Debug.lines, l => l.Contains("map03"));
 	}
 }
