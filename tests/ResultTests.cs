@@ -73,6 +73,9 @@ public class ResultTests : Game {
 		Engine.Run(1);
 		Assert.Equal("Scored 12345 points with 42 seconds left", scene.result.tasks[0].description.text);
 		Assert.False(scene.result.tasks[1].gameObject.activeSelf);
+		Editor.Tap(scene.result.play_btn.transform);
+		Assert.True(AppModel.Instance.show_fb_login);
+		Assert.Empty(FacebookController.Instance.requests);
 	}
 
 	[Fact]
