@@ -7,10 +7,16 @@ using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine {
+	class Invocation {
+		public float time;
+		public MonoBehaviour owner;
+		public string method;
+	}
+
 	public static class Engine {
 		internal static List<GameObject> objects = new List<GameObject>();
 		static List<Coroutine> routines = new List<Coroutine>();
-		static List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>> invokes = new List<KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>>();
+		static List<Invocation> invokes = new List<Invocation>();
 		static List<Object> doomed = new List<Object>();
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static bool inStep;
@@ -76,9 +82,9 @@ namespace UnityEngine {
 					Call(c, "Update");
 				}
 			}
-			foreach(KeyValuePair<float, KeyValuePair<MonoBehaviour, string>> inv in invokes.ToArray()) {
-				if(inv.Key <= Time.time + 0.0001f && invokes.Remove(inv) && !inv.Value.Key.destroyed) {
-					Call(inv.Value.Key, inv.Value.Value);
+			foreach(Invocation inv in invokes.ToArray()) {
+				if(inv.time <= Time.time + 0.0001f && invokes.Remove(inv) && !inv.owner.destroyed) {
+					Call(inv.owner, inv.method);
 				}
 			}
 			foreach(Coroutine c in routines.ToArray()) {
@@ -151,11 +157,15 @@ namespace UnityEngine {
 		}
 
 		internal static void Invoke(MonoBehaviour owner, string method, float time) {
-			invokes.Add(new KeyValuePair<float, KeyValuePair<MonoBehaviour, string>>(Time.time + time, new KeyValuePair<MonoBehaviour, string>(owner, method)));
+			Invocation inv = new Invocation();
+			inv.time = Time.time + time;
+			inv.owner = owner;
+			inv.method = method;
+			invokes.Add(inv);
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner) {
-			invokes.RemoveAll(inv => inv.Value.Key == (object)owner);
+		internal static void CancelInvoke(Component owner) {
+			invokes.RemoveAll(inv => inv.owner == (object)owner);
 		}
 
 		internal static void Destroy(Object obj) {
@@ -184,7 +194,7 @@ namespace UnityEngine {
 				}
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
-				CancelInvokeOf(c);
+				CancelInvoke(c);
 			}
 		}
 
@@ -194,15 +204,11 @@ namespace UnityEngine {
 			foreach(Component c in go.components) {
 				c.destroyed = true;
 				Engine.StopCoroutines(c);
-				CancelInvokeOf(c);
+				CancelInvoke(c);
 			}
 			foreach(Transform child in go.transform.children) {
 				Kill(child.gameObject);
 			}
-		}
-
-		static void CancelInvokeOf(Component c) {
-			invokes.RemoveAll(inv => inv.Value.Key == (object)c);
 		}
 
 		// Calls a message method of any access level found by name; none is not an error.
