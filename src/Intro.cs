@@ -290,7 +290,13 @@ public class Intro : MonoBehaviour
 					// further away are destroyed to save memory.
 					if(Mathf.Abs(slice_from_zero - i) > 2) {
 						if(_map_backgrounds.ContainsKey(i)) {
-							if(_map_backgrounds[i] != null) Destroy(_map_backgrounds[i].gameObject);
+							if(_map_backgrounds[i] != null) {
+								// Each load makes a new material, and a new texture for a downloaded
+								// slice; slice 1's texture is the shared Resources asset.
+								if(i > 1) Destroy(_map_backgrounds[i].material.mainTexture);
+								Destroy(_map_backgrounds[i].material);
+								Destroy(_map_backgrounds[i].gameObject);
+							}
 							_map_backgrounds.Remove(i);
 						}
 					} else {
@@ -374,10 +380,8 @@ public class Intro : MonoBehaviour
 			
 		}else{
 			texture = new Texture2D(256,256, TextureFormat.DXT1, false);
-			WWW mySpriteLoader = new WWW("file://" + path);
-			// The placeholder texture is replaced by the WWW result, which is read at once without
-			// yielding for the load to finish.
-			texture = mySpriteLoader.textureNonReadable;
+			// The file is read and decoded here, so the texture is complete when it is returned.
+			texture.LoadImage(File.ReadAllBytes(path));
 		}
 		
 		return texture;
@@ -539,7 +543,8 @@ public class Intro : MonoBehaviour
 			// The level just finished gets its normal look, and the newly opened level gets a
 			// fresh placeholder.
 			if(num == (PlayerModel.Instance.player.max_level-1)) {
-				_levels[num].LookNormal();
+				// The finished level has no placeholder when its pack is not loaded.
+				if(_levels.ContainsKey(num)) _levels[num].LookNormal();
 				
 			} else if(num == PlayerModel.Instance.player.max_level) {
 				GameObject newLevel = NGUITools.AddChild(levelsContainer.gameObject, levelPlaceHolder_pf);
@@ -954,8 +959,8 @@ public class Intro : MonoBehaviour
 	void CollectCoins(ClickSenderEvent cse) {
 		GameObject coin = null;
 		if(cse != null) {
-			coin = cse.clicked_game_object;
-			_coins_award.Remove(coin);
+			// A coin already collected is no longer in the list, so a second tap pays nothing.
+			if(_coins_award.Remove(cse.clicked_game_object)) coin = cse.clicked_game_object;
 		} else if(_coins_award.Count > 0){
 			coin = _coins_award[0];
 			_coins_award.RemoveAt(0);
@@ -1062,8 +1067,7 @@ public class Intro : MonoBehaviour
 	void CollectCash(ClickSenderEvent cse) {
 		GameObject cash = null;
 		if(cse != null) {
-			cash = cse.clicked_game_object;
-			_cash_award.Remove(cash);
+			if(_cash_award.Remove(cse.clicked_game_object)) cash = cse.clicked_game_object;
 		} else if(_cash_award.Count > 0) {
 			cash = _cash_award[0];
 			_cash_award.RemoveAt(0);

@@ -25,9 +25,10 @@ public class RemoteManagerSimple : MonoBehaviour {
 		// Waits here until the request finishes.
 		yield return res;
 
-		if (res.error != null)
+		// Either event may have no subscriber.
+		if (res.error != null && FailHandler != null)
 			FailHandler (res.error);
-		else
+		else if (res.error == null && SuccesHandler != null)
 			SuccesHandler (res.text);
 	}
 }

@@ -26,13 +26,15 @@ public class SandglassManager : MonoBehaviour {
 		front.MakePixelPerfect();
 		back.MakePixelPerfect();
 		sand.MakePixelPerfect();
-		
-		StartCoroutine(Init());
 	}
 	
+	// A disable stops the coroutines, so each enable sets the sand upright and starts the frames
+	// again, also after a flip that was cut short.
 	void OnEnable() {
         transform.rotation = Quaternion.Euler(0, 0, 0);
+		sand.transform.rotation = Quaternion.Euler(0, 0, 0);
 		currentFrame = 1;
+		StartCoroutine(Init());
 	}
 	
 	IEnumerator Init() {

@@ -84,6 +84,9 @@ public class TutorialView : MonoBehaviour {
 		{
 			_dressed = true;
 		
+			// Cases 18 and 19 hide these; the other cases show them.
+			NGUITools.SetActive(bg_go, true);
+			NGUITools.SetActive(label_go, true);
 		
 			UILabel label = label_go.GetComponent<UILabel>();
 			label.text = _info;
@@ -462,10 +465,8 @@ public class TutorialView : MonoBehaviour {
 			break;
 			}
 			
-			if (need_show_me == false)
-			{
-				NGUITools.SetActive(gameObject, false);
-			}
+			// A view hidden by an earlier call shows again when this call matches.
+			NGUITools.SetActive(gameObject, need_show_me);
 			
 			
 			////////// common animation for first and second arrow
@@ -484,7 +485,8 @@ public class TutorialView : MonoBehaviour {
 	
 			TweenPosition tween = TweenPosition.Begin(arrow_go, 1f, tween_to); 
 			
-			// Call MoveArrow after a tween
+			// Call MoveArrow after a tween, once even when DressMe is called again
+			tween.onFinished -= MoveArrow; 
 			tween.onFinished += MoveArrow; 
 			
 			// arrow_2_go is bobbed alongside the first arrow but gets no onFinished handler of its

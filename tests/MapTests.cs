@@ -70,8 +70,14 @@ public class MapTests : Game {
 		Assert.NotNull(scene.Level(40));
 		Assert.Equal("chest_closed", scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>()[0].chest_sprite.spriteName);
 
+		UITexture far = System.Array.Find(scene.intro.texture_container.GetComponentsInTree<UITexture>(), t => t.transform.localPosition.z == 8);
+		Material material = far.material;
+		Texture2D texture = material.mainTexture;
+
 		scene.ScrollTo(1);
 		Engine.Run(2);
+		// A dropped slice takes its material and texture with it.
+		Assert.True(material == null && texture == null);
 		Assert.NotNull(scene.Level(1));
 		Assert.NotNull(scene.Level(30));
 		float[] slices = SliceNumbers(scene);
@@ -141,9 +147,18 @@ public class MapTests : Game {
 		Engine.Run(2);
 		Coin[] coins = Coins(scene);
 		Assert.Equal(6, coins.Length);
+		ClickSender cash = System.Array.Find(scene.intro.gameObject.GetComponentsInTree<ClickSender>(), cs => cs.name == "Cash");
 		Editor.Tap(coins[0].sender);
+		Editor.Tap(cash);
 		Engine.Run(1.5f);
 		Assert.Equal(15, p.coins);
+		Assert.Equal(1, p.cash);
+		// A coin or cash tapped again after it was collected pays nothing more.
+		Editor.Tap(coins[0].sender);
+		Editor.Tap(cash);
+		Engine.Run(1.1f);
+		Assert.Equal(15, p.coins);
+		Assert.Equal(1, p.cash);
 
 		Engine.Run(5);
 		Assert.Equal(90, p.coins);

@@ -50,6 +50,23 @@ public class ServerTests : Game {
 	}
 
 	[Fact]
+	public void AClaimFarAboveTheShownLevelsOpensTheNextLevel() {
+		UserVO p = Player(78, 13, 1);
+		AppConfig.Instance.mapFirstLoad = false;
+		p.stars[77] = 1;
+		for(int area = 0; area < 6; area++) {
+			AppModel.Instance.areas_library[area].owned = true;
+		}
+		MapScene scene = MapScene.Build();
+		Engine.Run(3);
+
+		Assert.Null(scene.Level(78));
+		Assert.True(AppModel.Instance.areas_library[6].owned);
+		Assert.Equal(79, p.max_level);
+		Assert.Equal("level_new", scene.Level(79).bg.spriteName);
+	}
+
+	[Fact]
 	public void FailedCallsAndAMissingAreaOpenTheirPanels() {
 		UserVO p = Player(104, 104, 1);
 		p.stars[103] = 1;
@@ -88,5 +105,13 @@ public class ServerTests : Game {
 		web.Call();
 		Engine.Step();
 		Assert.StartsWith("failed ", answer);
+
+		// A caller that listens to one outcome only gets nothing on the other.
+		RemoteManagerSimple quiet = go.AddComponent<RemoteManagerSimple>();
+		quiet.SuccesHandler += text => answer = "ok " + text;
+		quiet.url = web.url;
+		quiet.Call();
+		Engine.Step();
+		Assert.Equal(0, Debug.errorCount);
 	}
 }

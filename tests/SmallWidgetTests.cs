@@ -74,6 +74,15 @@ public class SmallWidgetTests : Game {
 		Engine.Run(0.4f);
 		Assert.Equal(0, glass.sand.transform.rotation.z, 2);
 		Assert.NotEqual("sandglass_s1", glass.sand.spriteName);
+
+		// Hidden in the middle of a flip and shown again, it stands upright and runs on.
+		Engine.Run(0.4f);
+		Assert.Equal(1, glass.sand.transform.rotation.z, 2);
+		glass.gameObject.SetActive(false);
+		glass.gameObject.SetActive(true);
+		Assert.Equal(0, glass.sand.transform.rotation.z, 2);
+		Engine.Run(0.25f);
+		Assert.Equal("sandglass_s3", glass.sand.spriteName);
 	}
 
 	[Fact]

@@ -65,6 +65,17 @@ namespace UnityEngine {
 			this.height = height;
 		}
 
+		// Takes the size of a PNG or JPEG image; anything else leaves the texture as it is.
+		public bool LoadImage(byte[] data) {
+			Texture2D image = FromBytes(data);
+			if(image == null) {
+				return false;
+			}
+			width = image.width;
+			height = image.height;
+			return true;
+		}
+
 		// Reads the size from a PNG's IHDR or a JPEG's start-of-frame; anything else gives null.
 		internal static Texture2D FromBytes(byte[] b) {
 			if(b.Length > 24 && b[0] == 0x89 && b[1] == 'P') {

@@ -187,7 +187,7 @@ namespace UnityEngine {
 					go.transform.parent.children.Remove(go.transform);
 				}
 				Kill(go);
-			} else {
+			} else if(o is Component) {
 				Component c = (Component)o;
 				if(c.gameObject.activeInHierarchy) {
 					c.Deactivate();
@@ -195,6 +195,8 @@ namespace UnityEngine {
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
 				CancelInvoke(c);
+			} else {
+				o.destroyed = true;
 			}
 		}
 
