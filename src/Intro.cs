@@ -847,7 +847,7 @@ public class Intro : MonoBehaviour
 					// within 3 of the player's total; only one chest is thrown.
 					if(tv.stars - 3 <= PlayerModel.Instance.player.overall_stars && tv.stars + 3 >= PlayerModel.Instance.player.overall_stars) {
 						StartCoroutine(ThrowTreasue(c, tv));
-						break;
+						LevelModel.Instance.is_treasure_won = false;
 					}
 				}
 			}
@@ -882,7 +882,8 @@ public class Intro : MonoBehaviour
 		
 		float cash = treasure.cash;
 		for(int i = 0; i < cash; i++) {
-			ThrowCash(1, point, false);
+			// Cash is added under the map itself, so the point is moved out of the chest's container.
+			ThrowCash(1, point + levelsContainer.localPosition, false);
 		}
 		
 		Vector3 center_point = new Vector3(0, 0, 0);

@@ -142,12 +142,18 @@ public class MapTests : Game {
 	public void AWonTreasureIsThrownAndCollected() {
 		UserVO p = Player(14, 14, 1);
 		p.overall_stars = 22;
+		AppModel.Instance.areas_library[1].owned = true;
 		LevelModel.Instance.is_treasure_won = true;
 		MapScene scene = MapScene.Build();
 		Engine.Run(2);
 		Coin[] coins = Coins(scene);
 		Assert.Equal(6, coins.Length);
+		Chest[] chests = scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>();
+		Assert.Equal(2, chests.Length);
+		// Cash lands beside the chest, as the coins do.
 		ClickSender cash = System.Array.Find(scene.intro.gameObject.GetComponentsInTree<ClickSender>(), cs => cs.name == "Cash");
+		Vector3 at = chests[0].transform.localPosition + scene.intro.levelsContainer.localPosition;
+		Assert.InRange(cash.transform.localPosition.y - at.y, -50, 50);
 		Editor.Tap(coins[0].sender);
 		Editor.Tap(cash);
 		Engine.Run(1.5f);
@@ -163,8 +169,7 @@ public class MapTests : Game {
 		Engine.Run(5);
 		Assert.Equal(90, p.coins);
 		Assert.Equal(2, p.cash);
-		Chest chest = scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>()[0];
-		Assert.Equal(-chest.transform.localPosition.x, scene.intro.transform.localPosition.x, 2);
+		Assert.Equal(-chests[0].transform.localPosition.x, scene.intro.transform.localPosition.x, 2);
 	}
 
 	struct Coin {
