@@ -146,7 +146,7 @@ public class MapTests : Game {
 		LevelModel.Instance.is_treasure_won = true;
 		MapScene scene = MapScene.Build();
 		Engine.Run(2);
-		Coin[] coins = Coins(scene);
+		ClickSender[] coins = scene.intro.levelsContainer.gameObject.GetComponentsInTree<ClickSender>();
 		Assert.Equal(6, coins.Length);
 		Chest[] chests = scene.intro.levelsContainer.gameObject.GetComponentsInTree<Chest>();
 		Assert.Equal(2, chests.Length);
@@ -154,13 +154,13 @@ public class MapTests : Game {
 		ClickSender cash = System.Array.Find(scene.intro.gameObject.GetComponentsInTree<ClickSender>(), cs => cs.name == "Cash");
 		Vector3 at = chests[0].transform.localPosition + scene.intro.levelsContainer.localPosition;
 		Assert.InRange(cash.transform.localPosition.y - at.y, -50, 50);
-		Editor.Tap(coins[0].sender);
+		Editor.Tap(coins[0]);
 		Editor.Tap(cash);
 		Engine.Run(1.5f);
 		Assert.Equal(15, p.coins);
 		Assert.Equal(1, p.cash);
 		// A coin or cash tapped again after it was collected pays nothing more.
-		Editor.Tap(coins[0].sender);
+		Editor.Tap(coins[0]);
 		Editor.Tap(cash);
 		Engine.Run(1.1f);
 		Assert.Equal(15, p.coins);
@@ -170,18 +170,6 @@ public class MapTests : Game {
 		Assert.Equal(90, p.coins);
 		Assert.Equal(2, p.cash);
 		Assert.Equal(-chests[0].transform.localPosition.x, scene.intro.transform.localPosition.x, 2);
-	}
-
-	struct Coin {
-		public ClickSender sender;
-	}
-
-	static Coin[] Coins(MapScene scene) {
-		System.Collections.Generic.List<Coin> coins = new System.Collections.Generic.List<Coin>();
-		foreach(ClickSender cs in scene.intro.levelsContainer.gameObject.GetComponentsInTree<ClickSender>()) {
-			coins.Add(new Coin { sender = cs });
-		}
-		return coins.ToArray();
 	}
 
 	[Fact]
