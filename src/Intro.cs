@@ -251,13 +251,11 @@ public class Intro : MonoBehaviour
 		
 		yield return new WaitForEndOfFrame();
 		
-		int currentBackgroundNum = selectedBackgroundNum;
-		
 		// Only the sizes of the other slices are recorded here; their textures are loaded later by
 		// UpdateSlices as the view scrolls near them.
 		for(int i=1; i<=_parts_quantity; i++) {
-			if(i != currentBackgroundNum) {
-				if(GetMapBackgroudFake(i)) {
+			if(i != selectedBackgroundNum) {
+				if(GetMapBackgroundFake(i)) {
 					AddMapBackgroundFake(i, false);
 				} else {
 					AddMapBackgroundFake(i, true);
@@ -331,7 +329,7 @@ public class Intro : MonoBehaviour
 		return slice;
 	}
 	
-	bool GetMapBackgroudFake(int pic_id ) {
+	bool GetMapBackgroundFake(int pic_id ) {
 		// Slice 1 ships in Resources, so it always counts as present.
 		if(pic_id == 1) {
 			return true;
@@ -504,7 +502,6 @@ public class Intro : MonoBehaviour
 			
 			_map_backgrounds.Add(num, background);
 			
-			float currentPosY = this.transform.localPosition.y;
 			if(addGlobalSize) {
 				mapHeightReal += background_height - 1;
 			}
@@ -514,8 +511,8 @@ public class Intro : MonoBehaviour
 	void FindPlaceHolders() {
 		// 944 is the reference slice height used for the coordinates in levels.txt; placeholder
 		// positions scale with the real slice height.
-		float mapHeight = 944f;
-		placeHoldersMulty = map_tex_height / mapHeight;
+		float levelsMapHeight = 944f;
+		placeHoldersMulty = map_tex_height / levelsMapHeight;
 		mapMulty = 0.705f * placeHoldersMulty;
 		
 		_levels = new Dictionary<int, LevelPlaceholder>();
@@ -530,14 +527,14 @@ public class Intro : MonoBehaviour
 	}
 	
 	void EnableNextLevel() {
-		TextAsset Levels = Resources.Load("levels") as TextAsset;
-		JSONObject levelsJSON = new JSONObject(Levels.text);
+		TextAsset levelsAsset = Resources.Load("levels") as TextAsset;
+		JSONObject levelsJSON = new JSONObject(levelsAsset.text);
 		foreach(JSONObject j in levelsJSON["levels"].list) {
 			int num = (int) j["num"].n;
 			// Areas hold 13 levels, rounded up: level 13 is in area 1 and level 14 is in area 2.
-			int level = (int) num / 13;
-			if(level * 13 != num) {
-				level++;
+			int area = num / 13;
+			if(area * 13 != num) {
+				area++;
 			}
 			
 			// The level just finished gets its normal look, and the newly opened level gets a
@@ -548,7 +545,7 @@ public class Intro : MonoBehaviour
 				
 			} else if(num == PlayerModel.Instance.player.max_level) {
 				GameObject newLevel = NGUITools.AddChild(levelsContainer.gameObject, levelPlaceHolder_pf);
-				Vector3 newPos = new Vector3((float)j["x"].n, (float)j["y"].n, 0) * mapMulty;
+				Vector3 newPos = new Vector3(j["x"].n, j["y"].n, 0) * mapMulty;
 				newPos.z = -1;
 				newLevel.transform.localPosition = newPos;
 				LevelPlaceholder lph = newLevel.GetComponent<LevelPlaceholder>();
@@ -694,8 +691,8 @@ public class Intro : MonoBehaviour
 					_levelsFriends[i] = lp;
 				}
 				
-				JSONObject j = (JSONObject) levelsJSON["levels"].list[i-1];
-				Vector3 pos = new Vector3((float)j["x"].n, (float)j["y"].n, 0) * mapMulty;
+				JSONObject j = levelsJSON["levels"].list[i-1];
+				Vector3 pos = new Vector3(j["x"].n, j["y"].n, 0) * mapMulty;
 				pos.z = -1;
 				lp.transform.parent = levelsContainer;
 				lp.transform.localPosition = pos;
@@ -728,8 +725,8 @@ public class Intro : MonoBehaviour
 			lph.tr.parent = levelsContainer;
 			
 			if(levelsJSON["levels"].list.Count > (i-1)) {
-				JSONObject jsonLevel = (JSONObject) levelsJSON["levels"].list[i-1];
-				Vector3 newPos = new Vector3((float)jsonLevel["x"].n, (float)jsonLevel["y"].n, 0) * mapMulty;
+				JSONObject jsonLevel = levelsJSON["levels"].list[i-1];
+				Vector3 newPos = new Vector3(jsonLevel["x"].n, jsonLevel["y"].n, 0) * mapMulty;
 				newPos.z = -1;
 				lph.tr.localPosition = newPos;
 			}else{
@@ -830,7 +827,7 @@ public class Intro : MonoBehaviour
 			
 			if(num <= AppConfig.Instance.TREASURES.Count && AppModel.Instance.areas_library[num-1].owned) {
 				GameObject newChest = NGUITools.AddChild(levelsContainer.gameObject, chest_pf);
-				Vector3 newPos = new Vector3((float)j["x"].n, (float)j["y"].n, 0) * mapMulty;
+				Vector3 newPos = new Vector3(j["x"].n, j["y"].n, 0) * mapMulty;
 				newPos.z = -1;
 				newChest.transform.localPosition = newPos;
 				
@@ -846,7 +843,7 @@ public class Intro : MonoBehaviour
 					// The won treasure is chosen as the first owned chest whose star cost is
 					// within 3 of the player's total; only one chest is thrown.
 					if(tv.stars - 3 <= PlayerModel.Instance.player.overall_stars && tv.stars + 3 >= PlayerModel.Instance.player.overall_stars) {
-						StartCoroutine(ThrowTreasue(c, tv));
+						StartCoroutine(ThrowTreasure(c, tv));
 						LevelModel.Instance.is_treasure_won = false;
 					}
 				}
@@ -865,7 +862,7 @@ public class Intro : MonoBehaviour
 		LevelModel.Instance.has_advanced_level = false;
 	}
 	
-	IEnumerator ThrowTreasue(Chest chest, TreasureVO treasure) {
+	IEnumerator ThrowTreasure(Chest chest, TreasureVO treasure) {
 		yield return new WaitForSeconds(1.0f);
 		if(_pop_ups_controller_cs.Audio_Source) {
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("chest"));
@@ -949,7 +946,7 @@ public class Intro : MonoBehaviour
 			
 			// Coins the player does not tap are collected automatically after 5 seconds. Each call
 			// takes the oldest coin still in the list.
-			Invoke("CollectCoinsInvoke", (float)5);
+			Invoke("CollectCoinsInvoke", 5f);
 		}
 	}
 	
@@ -969,8 +966,6 @@ public class Intro : MonoBehaviour
 		
 		if(coin != null) {
 			
-			HUD hd = hud.GetComponent<HUD>();
-			
 			TweenPosition tw = coin.GetComponent<TweenPosition>();
 			
 			Vector3 currentPos = tw.gameObject.transform.localPosition;
@@ -986,19 +981,19 @@ public class Intro : MonoBehaviour
 				tw.method = UITweener.Method.EaseIn;
 				tw.from = currentPos;
 				tw.to = newPos;
-				tw.onFinished += OnCollecCoinstFinish;
+				tw.onFinished += OnCollectCoinsFinish;
 				tw.Reset();
 				tw.enabled = true;
 			} else {
-				OnCollecCoinstFinish(null);
+				OnCollectCoinsFinish(null);
 			}
 		}
 	}
 	
-	void OnCollecCoinstFinish(UITweener tween) {
+	void OnCollectCoinsFinish(UITweener tween) {
 		if(tween != null) {
-			tween.onFinished -= OnCollecCoinstFinish;
-			// This matches the 15 coins per object used in ThrowTreasue.
+			tween.onFinished -= OnCollectCoinsFinish;
+			// This matches the 15 coins per object used in ThrowTreasure.
 			PlayerModel.Instance.player.coins += 15;
 			PlayerModel.Instance.Updated();
 		}
@@ -1057,7 +1052,7 @@ public class Intro : MonoBehaviour
 			cs.click_sender_event.clicked_game_object = tween.gameObject;
 			cs.MouseClick += CollectCash;
 			
-			Invoke("CollectCashInvoke", (float)5.1);
+			Invoke("CollectCashInvoke", 5.1f);
 		}
 	}
 	
@@ -1221,7 +1216,7 @@ public class Intro : MonoBehaviour
 		}
 		
 		amfrClaimArea.successHandler += OnClaimAreaSuccess;
-		amfrClaimArea.failHandler += OnClaimAreFail;
+		amfrClaimArea.failHandler += OnClaimAreaFail;
 		_remote_manager.Call(amfrClaimArea);
 	}
 	
@@ -1265,7 +1260,7 @@ public class Intro : MonoBehaviour
 		Panels();
 	}
 	
-	void OnClaimAreFail(object data) {
+	void OnClaimAreaFail(object data) {
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 	}
 	
