@@ -43,7 +43,7 @@ public class BaloonManager : MonoBehaviour {
 		// while still half transparent.
 		for(int i = 1; i <= 10; i++) {
 			yield return new WaitForEndOfFrame();
-			panel.alpha = (float)i / 10f;
+			panel.alpha = i / 10f;
 			
 			if(i == 5) {
 				StartMoveToTop();
@@ -110,7 +110,7 @@ public class BaloonManager : MonoBehaviour {
 		for(int i = 10; i >= 0; i--) {
 			yield return new WaitForEndOfFrame();
 			yield return new WaitForEndOfFrame();
-			panel.alpha = (float)i / 10f;
+			panel.alpha = i / 10f;
 			transform.localScale -=new Vector3(0.1f, 0.1f, 0.1f);
 			if(i == 5) {
                 NGUITools.SetActive(toLevelGo, true);

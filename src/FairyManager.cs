@@ -112,7 +112,7 @@ public class FairyManager : MonoBehaviour {
 	
 	private void MoveUpAndHands() {
 		// Hop height is 28 to 34 units above the base position.
-		float distanceY = (30+UnityEngine.Random.Range(-2f, 4f))*1;
+		float distanceY = 30+UnityEngine.Random.Range(-2f, 4f);
 		
         Hashtable info = new Hashtable();
 		info.Add("position", fairyBasePosition + new Vector3(0, distanceY, 0));
@@ -144,7 +144,7 @@ public class FairyManager : MonoBehaviour {
 	/// ml scales the hop height and hand swing; DoRandom passes 0.5 to 0.8 for smaller idle hops.
 	/// </summary>
 	private void MoveUp(float ml = 1) {
-		float distanceY = ml * (30+UnityEngine.Random.Range(-2f, 4f))*1;
+		float distanceY = ml * (30+UnityEngine.Random.Range(-2f, 4f));
 		
         Hashtable info = new Hashtable();
 		info.Add("position", fairyBasePosition + new Vector3(0, distanceY, 0));
@@ -161,7 +161,7 @@ public class FairyManager : MonoBehaviour {
 	private void MoveDown(float ml = 1) {
 		// The landing is not exactly at the base: it lands 2 below to 4 above, and ml is not
 		// applied to the height.
-		float distanceY = (0+UnityEngine.Random.Range(-2f, 4f))*1;
+		float distanceY = UnityEngine.Random.Range(-2f, 4f);
 		
         Hashtable info = new Hashtable();
 		info.Add("position", fairyBasePosition + new Vector3(0, distanceY, 0));
@@ -305,7 +305,7 @@ public class FairyManager : MonoBehaviour {
 		do {
 			yield return StartCoroutine(WingsUp());
 			yield return new WaitForEndOfFrame();
-			yield return StartCoroutine(Wingsreset());
+			yield return StartCoroutine(WingsReset());
 			yield return new WaitForEndOfFrame();
 		} while (gameObject.activeInHierarchy);
 	}
@@ -341,7 +341,7 @@ public class FairyManager : MonoBehaviour {
 		while (currentTime < timeDelta);
 	}
 	
-	private IEnumerator Wingsreset() {
+	private IEnumerator WingsReset() {
 		Vector3 startScaleLeft = wingsLeft.transform.localScale;
 		Vector3 startScaleRight = wingsRight.transform.localScale;
 		

@@ -8,9 +8,9 @@ using System.Collections.Generic;
 /// </summary>
 public class FerryFriendHelper : MonoBehaviour {
 	public UILabel quantity;
-	public UnityEngine.GameObject accept_btn_go;
+	public GameObject accept_btn_go;
 	public UITexture avatar;
-	public UnityEngine.GameObject ferry;
+	public GameObject ferry;
 	
 	private string _imageURL ;	
 	private UserVO _friend;
@@ -30,10 +30,10 @@ public class FerryFriendHelper : MonoBehaviour {
 		// i_b_strength on accept.
 		_cards_qty = 2;
 		
-		ClickSender a = accept_btn_go.GetComponent<ClickSender>();
+		ClickSender accept_btn = accept_btn_go.GetComponent<ClickSender>();
 		
-		a.SetLabel(TextUtil.Instance.GetText("btn_suggested_receive"));
-		a.MouseClick += OnGetCard;
+		accept_btn.SetLabel(TextUtil.Instance.GetText("btn_suggested_receive"));
+		accept_btn.MouseClick += OnGetCard;
 		quantity.text = "+" + _cards_qty;
 		
 		ferry.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
@@ -49,14 +49,14 @@ public class FerryFriendHelper : MonoBehaviour {
 			
 			Vector3 move_to = gameObject.transform.localPosition;
 			move_to.y = 180*AppConfig.Instance.dialogsMulty;
-			TweenPosition tween = TweenPosition.Begin(gameObject, 1.0f, move_to);
-			int flag = 0;
+			TweenPosition.Begin(gameObject, 1.0f, move_to);
+			int roll = 0;
 			// Each friend has about a 29% chance (values 71..99 of 0..99) of being picked, and the
 			// player's own id is skipped, so _friend can stay null when the loop ends.
 			foreach (KeyValuePair<string, UserVO> pair in PlayerModel.Instance.random_friends )
 			{
-				flag = Mathf.FloorToInt(UnityEngine.Random.Range(0, 100));
-				if (pair.Value.user_id != PlayerModel.Instance.player.user_id && flag > 70)
+				roll = UnityEngine.Random.Range(0, 100);
+				if (pair.Value.user_id != PlayerModel.Instance.player.user_id && roll > 70)
 				{
 					_friend = pair.Value;
 					break;
@@ -77,8 +77,7 @@ public class FerryFriendHelper : MonoBehaviour {
 		else
 		{
 			// Unsubscribe before destroying so the button no longer calls into this object.
-			a = accept_btn_go.GetComponent<ClickSender>();
-			a.MouseClick -= OnGetCard;
+			accept_btn.MouseClick -= OnGetCard;
 			
 			Destroy(this.gameObject);
 			Destroy(this);
@@ -108,8 +107,8 @@ public class FerryFriendHelper : MonoBehaviour {
 	
 	private void TimeOut()
 	{
-		ClickSender a = accept_btn_go.GetComponent<ClickSender>();
-		a.MouseClick -= OnGetCard;
+		ClickSender accept_btn = accept_btn_go.GetComponent<ClickSender>();
+		accept_btn.MouseClick -= OnGetCard;
 		
 		Destroy(this.gameObject);
 		Destroy(this);
@@ -123,8 +122,8 @@ public class FerryFriendHelper : MonoBehaviour {
 		if (_cards_get == false)
 		{
 			_cards_get = true;
-			ClickSender a = accept_btn_go.GetComponent<ClickSender>();
-			a.SetLabel(TextUtil.Instance.GetText("btn_suggested_send_back"));
+			ClickSender accept_btn = accept_btn_go.GetComponent<ClickSender>();
+			accept_btn.SetLabel(TextUtil.Instance.GetText("btn_suggested_send_back"));
 			// Replaces any previous i_b_strength with a single entry holding _cards_qty.
 			LevelModel.Instance.level.i_b_strength = new int[1];
 			LevelModel.Instance.level.i_b_strength[0] = _cards_qty;
@@ -152,28 +151,21 @@ public class FerryFriendHelper : MonoBehaviour {
 	
 	private IEnumerator LoadImage() {
         if (!string.IsNullOrEmpty(_imageURL)) {
-            WWW loadingImage = null;
- 
-            try {
-                loadingImage = new WWW(_imageURL);
-            } catch (System.Exception ex) {
-                System.Exception err = ex;
-                throw err;
-            }
+            WWW loadingImage = new WWW(_imageURL);
  
             if ( loadingImage != null ) {
                 yield return loadingImage;
                 if ( loadingImage.error == null )
 				{
 					TextureLoadManager textureLoadManager = TextureLoadManager.FindTextureLoadManager();
-					TextureLoadManager.TextureUnwrapper texureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
+					TextureLoadManager.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
 					
-					yield return StartCoroutine(texureUnwrapper.WaitForUnwrapCompletion());
+					yield return StartCoroutine(textureUnwrapper.WaitForUnwrapCompletion());
 					// Only textures larger than 10x10 replace the avatar; smaller ones leave the
 					// current image.
-					if (texureUnwrapper.Texture.width>10 && texureUnwrapper.Texture.height>10)
+					if (textureUnwrapper.Texture.width>10 && textureUnwrapper.Texture.height>10)
 					{
-	                	avatar.material.mainTexture = texureUnwrapper.Texture;
+	                	avatar.material.mainTexture = textureUnwrapper.Texture;
 						avatar.transform.localScale = new Vector3(avatarSize, avatarSize, 0) * AppConfig.Instance.dialogsMulty;
 					}
 				}

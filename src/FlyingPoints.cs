@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FlyingPoints : MonoBehaviour {
 	
-	public UnityEngine.GameObject label_go;
+	public GameObject label_go;
 	private string _label_string = string.Empty;
 	
 	// Use this for initialization

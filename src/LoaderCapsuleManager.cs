@@ -25,10 +25,8 @@ public class LoaderCapsuleManager : MonoBehaviour {
 		currentSize = 0;
 		activeFillAmount = 0;
 		
-		counter.text = ((int)Mathf.RoundToInt(currentSize)).ToString() + "%";
+		counter.text = Mathf.RoundToInt(currentSize).ToString() + "%";
 		activeSprite.fillAmount = activeFillAmount;
-		
-		float scaleX = backgroundGO.transform.localScale.x;
 		
 		// One percent of the bar is 0.01 of fill, so currentSize and activeFillAmount stay at a
 		// 100 to 1 ratio.
@@ -79,7 +77,7 @@ public class LoaderCapsuleManager : MonoBehaviour {
 					currentSize = 100;
 				}
             
-				counter.text = ((int)Mathf.RoundToInt(currentSize)).ToString() + "%";
+				counter.text = Mathf.RoundToInt(currentSize).ToString() + "%";
             
 				activeFillAmount += fillAmountDelta;
             

@@ -2,20 +2,20 @@ using UnityEngine;
 
 public class QuantityField : MonoBehaviour {
 	
-	public UnityEngine.GameObject bg;
-	public UnityEngine.GameObject label;
+	public GameObject bg;
+	public GameObject label;
 	
 	/// <summary>
 	/// Zero or negative hides the badge; a positive count shows it and moves it to z = -1 so it
 	/// draws in front.
 	/// </summary>
-	public void ShowQuantity(int a) {
-		if (a > 0) {
+	public void ShowQuantity(int quantity) {
+		if (quantity > 0) {
 			NGUITools.SetActive(bg, true);
 			NGUITools.SetActive(label, true);
 			
 			UILabel mylabel = label.GetComponent<UILabel>();
-			mylabel.text = a.ToString();
+			mylabel.text = quantity.ToString();
 			Vector3 temp = transform.localPosition;
 			temp.z = -1;
 			transform.localPosition = temp;

@@ -352,7 +352,7 @@ public class Result : MonoBehaviour {
     IEnumerator ShowIE(){
         // Starts the panel half a screen to the right, converted to UI units by pixelSize. It then
         // tweens to x 0.
-        transform.localPosition = new Vector3(Screen.width * 0.5f * AppConfig.Instance.pixelSize, -0, -10);
+        transform.localPosition = new Vector3(Screen.width * 0.5f * AppConfig.Instance.pixelSize, 0, -10);
         Vector3 fr_pos = Vector3.one;
         if(!tablet_mode)
         {

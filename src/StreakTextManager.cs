@@ -22,7 +22,7 @@ public class StreakTextManager : MonoBehaviour {
 		Hashtable configArgs = new Hashtable();
 		
 		configArgs.Add("position", startPosition - new Vector3(0, Screen.height * 0.6f * AppConfig.Instance.pixelSize, 0));
-		configArgs.Add("time",(float) 0.5f);
+		configArgs.Add("time", 0.5f);
 		configArgs.Add("easetype",iTween.EaseType.easeInOutCirc);
 		configArgs.Add("islocal",true);
 		configArgs.Add("oncomplete","HideIt");
@@ -44,10 +44,10 @@ public class StreakTextManager : MonoBehaviour {
 	private void HideIt(){
 		Hashtable configArgs = new Hashtable();
 		configArgs.Add("position", startPosition);
-		configArgs.Add("time",(float) 0.5f);
+		configArgs.Add("time", 0.5f);
 		// Waits 2.8 seconds on screen, then moves back to the start position in 0.5 seconds and
 		// destroys itself.
-		configArgs.Add("delay",(float) 0.8f + 2);
+		configArgs.Add("delay", 0.8f + 2);
 		configArgs.Add("easetype",iTween.EaseType.easeInOutCirc);
 		configArgs.Add("islocal",true);
 		configArgs.Add("oncomplete","Done");

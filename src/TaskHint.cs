@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class TaskHint : MonoBehaviour {
 	
-	public UnityEngine.GameObject label_go;
+	public GameObject label_go;
 	
 	private string _hint_label ;
 	
@@ -56,7 +56,7 @@ public class TaskHint : MonoBehaviour {
 			move_to.x = _hidden_x*AppConfig.Instance.dialogsMulty;
 		}
 		
-		TweenPosition tween = TweenPosition.Begin(gameObject, 0.5f, move_to); 
+		TweenPosition.Begin(gameObject, 0.5f, move_to);
 		_direction = -_direction;
 	}
 	

@@ -6,10 +6,10 @@ using UnityEngine;
 /// </summary>
 public class TutorialView : MonoBehaviour {
 	
-	public UnityEngine.GameObject bg_go;
-	public UnityEngine.GameObject arrow_go;
-	public UnityEngine.GameObject arrow_2_go;
-	public UnityEngine.GameObject label_go;
+	public GameObject bg_go;
+	public GameObject arrow_go;
+	public GameObject arrow_2_go;
+	public GameObject label_go;
 	
 	private string _info;
 	private int _tut_id;
@@ -76,8 +76,7 @@ public class TutorialView : MonoBehaviour {
 			NGUITools.SetActive(arrow_2_go, false);
 		}
 		
-		Vector3 temp = new Vector3(0,0,-5);
-		label_go.transform.localPosition = temp;
+		label_go.transform.localPosition = new Vector3(0,0,-5);
 		
 		// Before Start only the arguments are stored; Start calls DressMe again with them.
 		if (_available)
@@ -375,7 +374,7 @@ public class TutorialView : MonoBehaviour {
 					
 					Vector3 new_pos = _target_go.transform.localPosition;
 					new_pos.x = _main_target_go.transform.localPosition.x -60  * AppConfig.Instance.dialogsMulty;
-					new_pos.y = _target_go.transform.localPosition.y * 1 - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
+					new_pos.y = _target_go.transform.localPosition.y - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
 					new_pos.z = -5;
 
 					// text
@@ -393,7 +392,7 @@ public class TutorialView : MonoBehaviour {
 					arrow_go.transform.localPosition = new Vector3(0,90 + arrow_move_from_border, 0) * AppConfig.Instance.dialogsMulty;
 					
 					Vector3 new_pos = _main_target_go.transform.localPosition;
-					new_pos.y = _main_target_go.transform.localPosition.y * 1 - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
+					new_pos.y = _main_target_go.transform.localPosition.y - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
 					new_pos.z = -5;
 					
 					// text
@@ -411,7 +410,7 @@ public class TutorialView : MonoBehaviour {
 					arrow_go.transform.localPosition = new Vector3(0,90 + arrow_move_from_border, 0) * AppConfig.Instance.dialogsMulty;
 					
 					Vector3 new_pos = _main_target_go.transform.localPosition;
-					new_pos.y = _main_target_go.transform.localPosition.y * 1 - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
+					new_pos.y = _main_target_go.transform.localPosition.y - 140 * AppConfig.Instance.dialogsMulty - arrow_move_from_border * AppConfig.Instance.dialogsMulty;
 					new_pos.z = -5;
 					
 					// text
@@ -495,7 +494,7 @@ public class TutorialView : MonoBehaviour {
 			{
 				tween_to = arrow_2_go.transform.localPosition;
 				tween_to.y += _direction * _step;
-				tween = TweenPosition.Begin(arrow_2_go, 1f, tween_to); 
+				TweenPosition.Begin(arrow_2_go, 1f, tween_to);
 			}
 			
 			
@@ -513,10 +512,10 @@ public class TutorialView : MonoBehaviour {
 		// Remove the earlier onFinished event so that it doesn't get called again
 		ui_tweener.onFinished -= MoveArrow; 
 		
-		GameObject tmp_go = ui_tweener.gameObject;
+		GameObject arrow = ui_tweener.gameObject;
 		
-		Vector3 tween_to = tmp_go.transform.localPosition;
-		if (tmp_go.transform.localRotation.z == 0 || tmp_go.transform.localRotation.z == 1)
+		Vector3 tween_to = arrow.transform.localPosition;
+		if (arrow.transform.localRotation.z == 0 || arrow.transform.localRotation.z == 1)
 		{
 			tween_to.y += _direction * _step;
 			
@@ -524,7 +523,7 @@ public class TutorialView : MonoBehaviour {
 			tween_to.x += _direction * _step;
 		}
 
-		TweenPosition tween = TweenPosition.Begin(tmp_go, 1f, tween_to); 
+		TweenPosition tween = TweenPosition.Begin(arrow, 1f, tween_to); 
 		
 		// Call MoveArrow after a tween
 		tween.onFinished += MoveArrow; 
@@ -533,7 +532,7 @@ public class TutorialView : MonoBehaviour {
 		{
 			tween_to = arrow_2_go.transform.localPosition;
 			tween_to.y += _direction * _step;
-			tween = TweenPosition.Begin(arrow_2_go, 1f, tween_to); 
+			TweenPosition.Begin(arrow_2_go, 1f, tween_to);
 		}
 		
 		_direction = -_direction;

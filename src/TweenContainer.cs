@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class TweenContainer : MonoBehaviour {
 	
-	public UnityEngine.GameObject needed_go;
+	public GameObject needed_go;
 	
 	public Card needed_card;
 	

@@ -51,8 +51,8 @@ public class UndoBtn : MonoBehaviour {
 	/// the icon and greys it regardless. Passing false unlocks, restores white and shows the icon
 	/// only in buy mode.
 	/// </summary>
-	public void GrayMe(bool b, bool first = false) {
-        if(b) {
+	public void GrayMe(bool gray, bool first = false) {
+        if(gray) {
 			buy_icon_go.enabled = true;
 			buy_icon_go.MakePixelPerfect();
 			var item = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
@@ -72,17 +72,17 @@ public class UndoBtn : MonoBehaviour {
 				buy_icon_go.enabled = false;
 			TweenColor.Begin(btn_go.gameObject, 0.01f, Color.white);
 		}
-		click_sender.is_locked = b;
+		click_sender.is_locked = gray;
 	}
 	
 	/// <summary>
 	/// Records the mode so a later GrayMe(false) knows whether to keep the buy icon visible.
 	/// </summary>
-	public void BuyMode(bool b) {
+	public void BuyMode(bool buy_mode) {
 		
-		_buy_mode = b;
+		_buy_mode = buy_mode;
 		
-        if(b) {
+        if(buy_mode) {
 			buy_icon_go.enabled = true;
 			buy_icon_go.MakePixelPerfect();
 			var item = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
@@ -99,12 +99,7 @@ public class UndoBtn : MonoBehaviour {
 	/// another 0.2 s.
 	/// </summary>
 	public void Blink() {
-		var new_scale = new Vector3();
-		new_scale.x = base_scale.x * 1.2f;
-		new_scale.y = base_scale.y * 1.2f;
-		new_scale.z = base_scale.z * 1.2f;
-		
-		var ts = TweenScale.Begin(btn_go.gameObject, 0.2f, new_scale);
+		var ts = TweenScale.Begin(btn_go.gameObject, 0.2f, base_scale * 1.2f);
 		ts.onFinished += ScaleBack;
 	}
 	
@@ -112,11 +107,6 @@ public class UndoBtn : MonoBehaviour {
 		// Unhooks itself so the return tween does not call ScaleBack again.
 		ui_tween.onFinished -= ScaleBack;
 		
-		var new_scale = new Vector3();
-		new_scale.x = base_scale.x;
-		new_scale.y = base_scale.y;
-		new_scale.z = base_scale.z;
-		
-		var ts = TweenScale.Begin(btn_go.gameObject, 0.2f, new_scale);
+		TweenScale.Begin(btn_go.gameObject, 0.2f, base_scale);
 	}
 }
