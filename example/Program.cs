@@ -122,7 +122,7 @@ public static class Program {
 				string[] field = Get("post", "").Split('=');
 				web.form.AddField(field[0], field[1]);
 			}
-			web.SuccesHandler += text => Console.WriteLine("fetched: " + text);
+			web.SuccessHandler += text => Console.WriteLine("fetched: " + text);
 			web.FailHandler += error => Console.WriteLine("fetch failed: " + error);
 			web.Call();
 			Engine.Run(0.2f);

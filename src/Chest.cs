@@ -9,7 +9,7 @@ public class Chest : MonoBehaviour {
 	public UISprite chest_sprite;
 	public GameObject lock_go;
 	
-	public void Descripion(int stars) {
+	public void Description(int stars) {
 		description.text = stars.ToString();
 	}
 	

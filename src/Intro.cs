@@ -832,7 +832,7 @@ public class Intro : MonoBehaviour
 				newChest.transform.localPosition = newPos;
 				
 				Chest c = newChest.GetComponent<Chest>();
-				c.Descripion(AppConfig.Instance.TREASURES[num-1].stars);
+				c.Description(AppConfig.Instance.TREASURES[num-1].stars);
 				c.Unlock();
 				if(PlayerModel.Instance.player.overall_stars >= AppConfig.Instance.TREASURES[num-1].stars) {
 					c.Open();

@@ -6,7 +6,7 @@ public class RemoteManagerSimple : MonoBehaviour {
 	public string url;
 	public WWWForm form;
 
-	public event SendResponse SuccesHandler;
+	public event SendResponse SuccessHandler;
 	public event SendResponse FailHandler;
 
 	public void Call () {
@@ -28,7 +28,7 @@ public class RemoteManagerSimple : MonoBehaviour {
 		// Either event may have no subscriber.
 		if (res.error != null && FailHandler != null)
 			FailHandler (res.error);
-		else if (res.error == null && SuccesHandler != null)
-			SuccesHandler (res.text);
+		else if (res.error == null && SuccessHandler != null)
+			SuccessHandler (res.text);
 	}
 }

@@ -243,7 +243,7 @@ public class Result : MonoBehaviour {
                 // A task missing from tasks_results counts as failed, the same as an explicit
                 // false.
                 if( LevelModel.Instance.tasks_results.ContainsKey(LevelModel.Instance.level.tasks[i])  && LevelModel.Instance.tasks_results[LevelModel.Instance.level.tasks[i]]) {
-                    tasks[i].Succes( TextUtil.Instance.GetText( "task_" + LevelModel.Instance.level.tasks[i], label_params ));
+                    tasks[i].Success( TextUtil.Instance.GetText( "task_" + LevelModel.Instance.level.tasks[i], label_params ));
                 } else {
                     tasks[i].Fail( TextUtil.Instance.GetText( "task_" + LevelModel.Instance.level.tasks[i], label_params ));
                     if(!failTaskSent)
@@ -284,7 +284,7 @@ public class Result : MonoBehaviour {
                     tasks[t].description.MakePixelPerfect();
                 }
                 
-                tasks[t].Succes( TextUtil.Instance.GetText( "task_blitz", label_params ));
+                tasks[t].Success( TextUtil.Instance.GetText( "task_blitz", label_params ));
                 
                 Vector3 pos = tasks[t].transform.localPosition;
                 pos.y = -20 - 40 * t + 20 * LevelModel.Instance.level.tasks.Count;

@@ -7,7 +7,7 @@ public class TaskResult : MonoBehaviour {
 	public UILabel description;
 	public UISprite mark;
 	
-	public void Succes(string text) {
+	public void Success(string text) {
 		Show(text, "task_done");
 	}
 	

@@ -87,7 +87,7 @@ public class ServerTests : Game {
 		GameObject go = new GameObject("web");
 		RemoteManagerSimple web = go.AddComponent<RemoteManagerSimple>();
 		string answer = null;
-		web.SuccesHandler += text => answer = "ok " + text;
+		web.SuccessHandler += text => answer = "ok " + text;
 		web.FailHandler += error => answer = "failed " + error;
 
 		web.url = server.url + "page";
@@ -108,7 +108,7 @@ public class ServerTests : Game {
 
 		// A caller that listens to one outcome only gets nothing on the other.
 		RemoteManagerSimple quiet = go.AddComponent<RemoteManagerSimple>();
-		quiet.SuccesHandler += text => answer = "ok " + text;
+		quiet.SuccessHandler += text => answer = "ok " + text;
 		quiet.url = web.url;
 		quiet.Call();
 		Engine.Step();
