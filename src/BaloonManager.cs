@@ -54,8 +54,8 @@ public class BaloonManager : MonoBehaviour {
 	private void StartMoveToTop() {
 		
 		GameObject popups = GameObject.Find("Pop ups panel");
-		PopUpsController _PopUpsController = popups.GetComponent<PopUpsController>();
-		if(_PopUpsController.Audio_Source) _PopUpsController.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("baloon"));
+		PopUpsController popUpsController = popups.GetComponent<PopUpsController>();
+		if(popUpsController.Audio_Source) popUpsController.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("baloon"));
 		
 		Hashtable info = new Hashtable();
 		// The lift is scaled by dialogsMulty like the dialogs; with a multiplier of 2 the balloon
