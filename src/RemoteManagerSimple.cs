@@ -26,9 +26,9 @@ public class RemoteManagerSimple : MonoBehaviour {
 		yield return res;
 
 		// Either event may have no subscriber.
-		if (res.error != null && FailHandler != null)
-			FailHandler (res.error);
-		else if (res.error == null && SuccessHandler != null)
-			SuccessHandler (res.text);
+		if (res.error != null)
+			FailHandler?.Invoke (res.error);
+		else
+			SuccessHandler?.Invoke (res.text);
 	}
 }

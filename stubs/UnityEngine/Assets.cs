@@ -188,7 +188,6 @@ namespace UnityEngine {
 
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
-		public Texture2D textureNonReadable { get { return texture; } }
 
 		public void Dispose() {
 			bytes = null;
