@@ -55,6 +55,21 @@ public static class Program {
 		return friend;
 	}
 
+	// A friend on the map: among the player's friends, invitable and shown at the level.
+	public static void AddMapFriend(int level) {
+		UserVO friend = Friend("friend" + level, level);
+		PlayerModel.Instance.friends[friend.user_id] = friend;
+		PlayerModel.Instance.facebook_friends.Add(friend);
+		PlayerModel.Instance.friendsToLevels[friend.max_level] = friend;
+	}
+
+	// The slices of the areas reached, as the player's earlier wins downloaded them.
+	public static void DownloadSlices(int max_level) {
+		for(int level = 1; level <= max_level; level += 13) {
+			AppModel.Instance.GetLevelBackgroundIfNeeded(level);
+		}
+	}
+
 	static string Map() {
 		UserVO p = PlayerModel.Instance.player;
 		p.user_id = "player";
@@ -74,10 +89,7 @@ public static class Program {
 			AppModel.Instance.areas_library[area - 1].owned = true;
 		}
 		foreach(string level in Get("friends", "").Split(',', StringSplitOptions.RemoveEmptyEntries)) {
-			UserVO friend = Friend("friend" + level, int.Parse(level));
-			PlayerModel.Instance.friends[friend.user_id] = friend;
-			PlayerModel.Instance.facebook_friends.Add(friend);
-			PlayerModel.Instance.friendsToLevels[friend.max_level] = friend;
+			AddMapFriend(int.Parse(level));
 		}
 		AppModel.Instance.user_type = Has("fb") ? "fb" : "guest";
 		AppModel.Instance.is_bonus = Has("bonus");
@@ -93,9 +105,8 @@ public static class Program {
 		server.lives = double.Parse(Get("server-lives", "5.0"), CultureInfo.InvariantCulture);
 		server.lifeSlots = Int("server-slots", 5);
 		server.freeLives = Int("server-free", 0);
-		// The slices of the areas reached, as the player's earlier wins downloaded them.
-		for(int level = 1; level <= p.max_level && !Has("no-slices"); level += 13) {
-			AppModel.Instance.GetLevelBackgroundIfNeeded(level);
+		if(!Has("no-slices")) {
+			DownloadSlices(p.max_level);
 		}
 		MapScene scene = MapScene.Build();
 		Engine.Run(Float("seconds", 3));

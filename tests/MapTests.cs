@@ -4,30 +4,13 @@ using Xunit;
 
 // The map's jobs, run through Intro as the map scene joins it.
 public class MapTests : Game {
-	static void Slices(int max_level) {
-		for(int level = 1; level <= max_level; level += 13) {
-			AppModel.Instance.GetLevelBackgroundIfNeeded(level);
-		}
-	}
-
-	static UserVO Friend(int level) {
-		UserVO friend = new UserVO();
-		friend.user_id = "friend" + level;
-		friend.max_level = level;
-		friend.photo_Path = Program.PhotoUrl;
-		PlayerModel.Instance.friends[friend.user_id] = friend;
-		PlayerModel.Instance.facebook_friends.Add(friend);
-		PlayerModel.Instance.friendsToLevels[level] = friend;
-		return friend;
-	}
-
 	[Fact]
 	public void OpeningShowsTheLevelsAroundTheCurrentOneAndCentresOnIt() {
 		UserVO p = Player(5, 5, 2);
 		p.photo_Path = Program.PhotoUrl;
 		p.overall_stars = 20;
-		Friend(3);
-		Friend(104);
+		Program.AddMapFriend(3);
+		Program.AddMapFriend(104);
 		MapScene scene = MapScene.Build();
 		Engine.Step();
 		Assert.True(scene.pop_ups.waiting.gameObject.activeSelf);
@@ -63,7 +46,7 @@ public class MapTests : Game {
 	[Fact]
 	public void ScrollingLoadsNearSlicesDropsFarOnesAndAddsLevelPacks() {
 		Player(100, 100, 1);
-		Slices(100);
+		Program.DownloadSlices(100);
 		MapScene scene = MapScene.Build();
 		Engine.Run(3);
 		Assert.Null(scene.Level(30));
@@ -127,7 +110,7 @@ public class MapTests : Game {
 
 		AppModel.Instance.user_type = "fb";
 		LevelModel.Instance.current_level = 5;
-		Friend(2);
+		Program.AddMapFriend(2);
 		scene.intro.Panels();
 		Assert.True(scene.Shown("invite"));
 
